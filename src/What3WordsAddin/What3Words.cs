@@ -111,10 +111,11 @@ namespace What3WordsAddin
         public Wgs84Point WordsToWgs84Point(string words, string language)
         {
             Wgs84Point pnt = null;
-            // Uses the ApiKey field, unlike the other two calls, which read the settings.
+            // Like the other two calls, this reads the stored key on each call.
+            string apiKey = MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
             Response result = DoHttpGet(string.Format(
             "{0}/convert-to-coordinates?words={1}&format=json&key={2}&lang={3}",
-                EndPoint, words, ApiKey, language));
+                EndPoint, words, apiKey, language));
 
             // The point stays null when the request failed or the reply had no coordinates.
             if (result != null && result.Geometry != null)

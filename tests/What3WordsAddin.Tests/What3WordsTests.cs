@@ -42,6 +42,15 @@ namespace What3WordsAddin.Tests
         }
 
         [Fact]
+        public void AKeyStoredAfterTheClientWasBuiltReachesWordsToWgs84Point()
+        {
+            Settings.Default.what3wordsapikey = "";
+            var w3W = new What3Words();
+            Settings.Default.what3wordsapikey = "test-key";
+            Assert.NotNull(w3W.WordsToWgs84Point(w3W.LatLonToWords(Lat, Lng, "en"), "en"));
+        }
+
+        [Fact]
         public void TheAddressOfAPointLeadsBackToItsSquare()
         {
             var w3W = new What3Words();

@@ -369,8 +369,8 @@ namespace MapInfo.MiPro.Samples
 
         public string LLToWords(double x, double y, string lang)
         {
-            // The stored language must have at least two characters, or Substring throws. Only its
-            // first two characters are used, unless the caller passes its own language.
+            // The stored language defaults to "en". Only its first two characters are used, unless
+            // the caller passes its own language.
             var language = Properties.Settings.Default.language.Substring(0, 2);
             if (!string.IsNullOrEmpty(lang))
             {
@@ -458,7 +458,7 @@ namespace MapInfo.MiPro.Samples
             {
                 if (SearchWindow != null && SearchWindow.Visible)
                 {
-                    if (words == "Add API Key to Settings")
+                    if (words == "///Add API Key to Settings")
                     {
                         MapInfoApplication.ShowNotification(new NotificationObject
                         {

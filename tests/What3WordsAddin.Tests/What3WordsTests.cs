@@ -56,6 +56,7 @@ namespace What3WordsAddin.Tests
             var w3W = new What3Words();
             string words = w3W.LatLonToWords(Lat, Lng, "en");
             Assert.Matches(@"^\w+\.\w+\.\w+$", words);
+            Assert.Equal(words, w3W.Wgs84PointToWords(new Wgs84Point(Lat, Lng), "en"));
 
             Wgs84Point center = new Wgs84Point(), southWest = new Wgs84Point(), northEast = new Wgs84Point();
             Assert.True(w3W.WordsToGeometry(words, "en", ref center, ref southWest, ref northEast));

@@ -9,10 +9,11 @@ namespace What3WordsAddin
     {
         public static string EndPoint { get; set; } = "https://api.what3words.com/v3";
         /// <summary>
-        /// These initializers read the stored settings once, when the instance is built. Later
-        /// changes to the settings do not reach these fields.
+        /// ApiKey holds a key given to a constructor; while it is null the calls read the stored
+        /// key each time. The other initializers read the stored settings once, when the instance
+        /// is built.
         /// </summary>
-        public string ApiKey = MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
+        public string ApiKey;
         public string Language = MapInfo.MiPro.Samples.Properties.Settings.Default.language;
         public int MapZoomDistance = MapInfo.MiPro.Samples.Properties.Settings.Default.mapzoomdistance;
 
@@ -44,9 +45,7 @@ namespace What3WordsAddin
         /// <returns>A what3words 3 word address.</returns>
         public string LatLonToWords(double lat, double lon, string language)
         {
-            // The key is reread from the settings on each call, so a key passed to a constructor
-            // is not used here.
-            string apiKey = MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
+            string apiKey = ApiKey ?? MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
             // Only an empty key yields the message text below, returned in place of an address. A
             // null key still goes to the service.
             if (apiKey != "")
@@ -111,8 +110,8 @@ namespace What3WordsAddin
         public Wgs84Point WordsToWgs84Point(string words, string language)
         {
             Wgs84Point pnt = null;
-            // Like the other two calls, this reads the stored key on each call.
-            string apiKey = MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
+            // Like the other two calls, this takes the given key, else the stored key of the moment.
+            string apiKey = ApiKey ?? MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
             Response result = DoHttpGet(string.Format(
             "{0}/convert-to-coordinates?words={1}&format=json&key={2}&lang={3}",
                 EndPoint, words, apiKey, language));
@@ -146,7 +145,7 @@ namespace What3WordsAddin
         /// <returns>True if successful otherwise false.</returns>
         public bool WordsToGeometry(string words, string language, ref Wgs84Point center, ref Wgs84Point southWest, ref Wgs84Point northEast)
         {
-            string apiKey = MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
+            string apiKey = ApiKey ?? MapInfo.MiPro.Samples.Properties.Settings.Default.what3wordsapikey;
 
             Response result = DoHttpGet(string.Format("{0}/convert-to-coordinates?words={1}&format=json&key={2}&lang={3}",
                     EndPoint, words, apiKey, language));

@@ -35,10 +35,11 @@ namespace What3WordsAddin.Tests
         }
 
         [Fact]
-        public void WithNoKeyStoredTheConversionAsksForOne()
+        public void TheConversionAsksForAKeyOnlyWhenNoneIsStoredOrGiven()
         {
             Settings.Default.what3wordsapikey = (string)Settings.Default.Properties["what3wordsapikey"].DefaultValue;
             Assert.Equal("Add API Key to Settings", new What3Words().LatLonToWords(Lat, Lng, "en"));
+            Assert.Matches(@"^\w+\.\w+\.\w+$", new What3Words("test-key").LatLonToWords(Lat, Lng, "en"));
         }
 
         [Fact]

@@ -22,10 +22,6 @@ namespace What3WordsAddin
         [DataMember(Name = "square")]
         public Bounds Bounds { get; set; }
 
-        /// <summary>
-        /// Coordinates are float, so they keep about seven significant digits. At latitude 51 that
-        /// is roughly five decimal places.
-        /// </summary>
         [DataMember(Name = "coordinates")]
         public Geometry Geometry { get; set; }
 
@@ -82,34 +78,31 @@ namespace What3WordsAddin
     [DataContract]
     public class Southwest
     {
-        /// <summary>
-        /// Only this longitude is double. The other corner and the centre are float.
-        /// </summary>
         [DataMember(Name = "lng")]
         public double Lng { get; set; }
 
         [DataMember(Name = "lat")]
-        public float Lat { get; set; }
+        public double Lat { get; set; }
     }
 
     [DataContract]
     public class Northeast
     {
         [DataMember(Name = "lng")]
-        public float Lng { get; set; }
+        public double Lng { get; set; }
 
         [DataMember(Name = "lat")]
-        public float Lat { get; set; }
+        public double Lat { get; set; }
     }
 
     [DataContract]
     public class Geometry
     {
         [DataMember(Name = "lng")]
-        public float Lng { get; set; }
+        public double Lng { get; set; }
 
         [DataMember(Name = "lat")]
-        public float Lat { get; set; }
+        public double Lat { get; set; }
     }
 
     [DataContract]

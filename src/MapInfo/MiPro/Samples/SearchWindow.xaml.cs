@@ -200,7 +200,7 @@ namespace MapInfo.MiPro.Samples
             if (e.Key == Key.Tab)
             {
                 TraversalRequest direction = new TraversalRequest(
-                    Keyboard.IsKeyDown(Key.LeftShift) ? FocusNavigationDirection.Previous : FocusNavigationDirection.Next);
+                    (Keyboard.Modifiers & ModifierKeys.Shift) != 0 ? FocusNavigationDirection.Previous : FocusNavigationDirection.Next);
 
                 UIElement uiElement = Keyboard.FocusedElement as UIElement;
                 if (uiElement != null)

@@ -214,10 +214,9 @@ namespace MapInfo.MiPro.Samples
                 var cont = new NativeHandleContractInsulator(views);
             
                 
+                var props = new List<KeyValuePair<string, string>>();
                 if (setdockingstate)
                 {
-                    var props = new List<KeyValuePair<string, string>>();
-
                     props.Add(new KeyValuePair<string, string>("State", "Docked"));
                     props.Add(new KeyValuePair<string, string>("SideInDockedMode", "Right"));
                     props.Add(new KeyValuePair<string, string>("CanFloat", "True"));
@@ -225,12 +224,12 @@ namespace MapInfo.MiPro.Samples
                     props.Add(new KeyValuePair<string, string>("Icon",
                         string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/search-64.png",
                             new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath)));
-                    
-                    SearchWindow = MapInfoApplication.DockingManager.DockUserControl(cont, GetMbResString("SearchAddressDes"), props);
-                    // The close button hides the window instead of closing it, so SearchWindow
-                    // stays valid for the Visible check in the else branch.
-                    SearchWindow.IsHideOnCloseButton = true;
                 }
+                    
+                SearchWindow = MapInfoApplication.DockingManager.DockUserControl(cont, GetMbResString("SearchAddressDes"), props);
+                // The close button hides the window instead of closing it, so SearchWindow
+                // stays valid for the Visible check in the else branch.
+                SearchWindow.IsHideOnCloseButton = true;
             }
             else
                 SearchWindow.Visible = true;    
@@ -309,6 +308,7 @@ namespace MapInfo.MiPro.Samples
         public void Unload()
         {      
             MapInfoEvent.MapWindowMouseMove -= MapInfoEvent_MapWindowMouseMove;
+            MapInfoEvent.SelectedRibbonTabChanged -= MapInfoEventOnSelectedRibbonTabChanged;
             
             
             // The public functions are unregistered before the tab and window are removed, and the
@@ -388,9 +388,10 @@ namespace MapInfo.MiPro.Samples
             {
                 words = w3W.LatLonToWords(y, x, language);
                 // Every result, from the cache or fresh, starts with "///". Code that compares or
-                // parses the returned text has to allow for this prefix.
+                // parses the returned text has to allow for this prefix. Failures and the
+                // missing-key message are not cached, so the point is asked for again.
                 words = "///" + words;
-                cachedWords[key] = words;
+                if (words != "///" && words != "///Add API Key to Settings") cachedWords[key] = words;
             }
 
             return words;

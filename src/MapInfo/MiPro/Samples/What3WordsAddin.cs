@@ -398,15 +398,15 @@ namespace MapInfo.MiPro.Samples
         }
 
         /// <summary>
-        /// Always returns true. The point fields are read straight from the service result.
+        /// Returns false, with both coordinates 0, when the service gives no point for the words.
         /// </summary>
         public bool WordsToLL(string words, out double x, out double y)
         {
             var wgs84Point = w3W.WordsToWgs84Point(words, Language.Substring(0, 2));
-            x = wgs84Point.Longitude;
-            y = wgs84Point.Latitude;
+            x = wgs84Point?.Longitude ?? 0;
+            y = wgs84Point?.Latitude ?? 0;
 
-            return true;
+            return wgs84Point != null;
         }
 
         /// <summary>

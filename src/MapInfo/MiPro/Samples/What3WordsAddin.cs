@@ -95,67 +95,67 @@ namespace MapInfo.MiPro.Samples
                       new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
             }
 
-            var controlsButton = group.Controls.Add("W3wSearch", GetMbResString("SearchAddress"),
+            var searchButton = group.Controls.Add("W3wSearch", GetMbResString("SearchAddress"),
                 ControlType.RibbonButton) as IRibbonButtonControl;
-            if (controlsButton != null)
+            if (searchButton != null)
             {
-                controlsButton.IsLarge = true;
-                controlsButton.KeyTip = GetMbResString("SearchAddress");
-                controlsButton.ToolTip = new MapInfoRibbonToolTip
+                searchButton.IsLarge = true;
+                searchButton.KeyTip = GetMbResString("SearchAddress");
+                searchButton.ToolTip = new MapInfoRibbonToolTip
                 {
                     ToolTipDescription = GetMbResString("SearchAddress"),
                     ToolTipText = GetMbResString("SearchAddressDes"),
                     ToolTipDisabledText = "Need to have active map window"
                 };
 
-                controlsButton.Command = CommandAdapters.ViewToContractAdapter(new DelegateCommand(OnSearchToolButtonSelect));
-                controlsButton.CommandParameter = "Tool Button";
+                searchButton.Command = CommandAdapters.ViewToContractAdapter(new DelegateCommand(OnSearchToolButtonSelect));
+                searchButton.CommandParameter = "Tool Button";
 
-                controlsButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/search-64.png",
+                searchButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/search-64.png",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
-                controlsButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/search-64.png",
+                searchButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/search-64.png",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
             }
 
-            var homeButton = group.Controls.Add("W3wOptions", GetMbResString("Settings"),
+            var optionsButton = group.Controls.Add("W3wOptions", GetMbResString("Settings"),
                 ControlType.RibbonButton) as IRibbonButtonControl;
-            if (homeButton != null)
+            if (optionsButton != null)
             {
-                homeButton.IsLarge = true;
-                homeButton.KeyTip = GetMbResString("SetOptions");
-                homeButton.ToolTip = new MapInfoRibbonToolTip
+                optionsButton.IsLarge = true;
+                optionsButton.KeyTip = GetMbResString("SetOptions");
+                optionsButton.ToolTip = new MapInfoRibbonToolTip
                 {
                     ToolTipDescription = GetMbResString("SetOptions"),
                     ToolTipText = GetMbResString("SetOptions"),
                     ToolTipDisabledText = "Need to have active map window"
                 };
 
-                homeButton.Command = CommandAdapters.ViewToContractAdapter(new DelegateCommand(OnOptionsToolButtonSelect));
-                homeButton.CommandParameter = "Tool Button";
+                optionsButton.Command = CommandAdapters.ViewToContractAdapter(new DelegateCommand(OnOptionsToolButtonSelect));
+                optionsButton.CommandParameter = "Tool Button";
 
-                homeButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/settings-64.png",
+                optionsButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/settings-64.png",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
-                homeButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/settings-64.png",
+                optionsButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/settings-64.png",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
             }
 
-            var vectorButton = group.Controls.Add("W3wHelp", GetMbResString("Help"), ControlType.RibbonButton) as IRibbonButtonControl;
-            if (vectorButton != null)
+            var helpButton = group.Controls.Add("W3wHelp", GetMbResString("Help"), ControlType.RibbonButton) as IRibbonButtonControl;
+            if (helpButton != null)
             {
-                vectorButton.IsLarge = true;
-                vectorButton.KeyTip = GetMbResString("FindOutMore");
-                vectorButton.ToolTip = new MapInfoRibbonToolTip
+                helpButton.IsLarge = true;
+                helpButton.KeyTip = GetMbResString("FindOutMore");
+                helpButton.ToolTip = new MapInfoRibbonToolTip
                 {
                     ToolTipDescription = GetMbResString("Help"),
                     ToolTipText = GetMbResString("FindOutMore"),
                     ToolTipDisabledText = "Need to have active map window"
                 };
-                vectorButton.Command = CommandAdapters.ViewToContractAdapter(new DelegateCommand(OnOptionshelpButtonSelect));
-                vectorButton.CommandParameter = "Tool Button";
+                helpButton.Command = CommandAdapters.ViewToContractAdapter(new DelegateCommand(OnOptionshelpButtonSelect));
+                helpButton.CommandParameter = "Tool Button";
 
-                vectorButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/icons8-help-64.png",
+                helpButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/icons8-help-64.png",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
-                vectorButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/icons8-help-64.png",
+                helpButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/icons8-help-64.png",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
             }
 
@@ -184,10 +184,10 @@ namespace MapInfo.MiPro.Samples
 
         private void CreateOptionsWindow()
         {
-            var owin = new OptionsWindow(this);
-            var hwndm = new WindowInteropHelper(owin);
-            hwndm.Owner = MapInfoApplication.MainHwnd;
-            owin.ShowDialog();
+            var optionsWindow = new OptionsWindow(this);
+            var interopHelper = new WindowInteropHelper(optionsWindow);
+            interopHelper.Owner = MapInfoApplication.MainHwnd;
+            optionsWindow.ShowDialog();
         }
 
         public void CreateSearchWindow()
@@ -446,10 +446,10 @@ namespace MapInfo.MiPro.Samples
         {
             MapInfoApplication.RunMapBasicCommand("set coordsys earth projection 1, 104", true);
 
-            var borderX = MapInfoApplication.EvalMapBasicCommand("Format$(commandinfo(1),\"#.############\")");
-            var borderY = MapInfoApplication.EvalMapBasicCommand("Format$(commandinfo(2),\"#.############\")");
+            var clickX = MapInfoApplication.EvalMapBasicCommand("Format$(commandinfo(1),\"#.############\")");
+            var clickY = MapInfoApplication.EvalMapBasicCommand("Format$(commandinfo(2),\"#.############\")");
 
-            var words = LLToWords(Convert.ToDouble(borderX), Convert.ToDouble(borderY), null);
+            var words = LLToWords(Convert.ToDouble(clickX), Convert.ToDouble(clickY), null);
             // The address goes to the clipboard before any check on the search window, so it is
             // copied even when that window is closed.
             System.Windows.Clipboard.SetText(words);
@@ -482,7 +482,7 @@ namespace MapInfo.MiPro.Samples
             // window is open.
             MapInfoApplication.ShowNotification(new NotificationObject
             {
-                Message = string.Format($"X: {borderX}\nY: {borderY}\n {words}"),
+                Message = string.Format($"X: {clickX}\nY: {clickY}\n {words}"),
                 Title = GetMbResString("W3WAddress"),
                 Type = NotificationType.Info,
                 TimeToShow = 10000

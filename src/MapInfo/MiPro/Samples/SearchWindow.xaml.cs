@@ -22,7 +22,7 @@ namespace MapInfo.MiPro.Samples
         public static SearchWindow Instance;
         private readonly IMapInfoPro _mapInfoApplication;
         private readonly IMapInfoEvents _events;
-        private What3WordsAddin _what3Words;
+        private What3WordsAddin _what3WordsAddin;
        
 
         public static string GetMbResString(string stringDefine)
@@ -31,14 +31,14 @@ namespace MapInfo.MiPro.Samples
             return String.Concat(Properties.Resources.ResourceManager.GetString("MB_" + stringDefine));
         }
 
-        public SearchWindow(IMapInfoPro mapInfoApplication, IMapInfoEvents events, What3WordsAddin what3Words)
+        public SearchWindow(IMapInfoPro mapInfoApplication, IMapInfoEvents events, What3WordsAddin what3WordsAddin)
         {
             InitializeComponent();
 
             var userprefrecentposition = GetMbResString("RecentAddress");
 
             _mapInfoApplication = mapInfoApplication;
-            _what3Words = what3Words;
+            _what3WordsAddin = what3WordsAddin;
   
             // Store the sample window instance
             Instance = this;
@@ -77,9 +77,9 @@ namespace MapInfo.MiPro.Samples
             base.OnGotKeyboardFocus(e);
             // Makes the host treat this pane as active whenever it takes keyboard focus. The
             // comparison avoids setting it again when it already is.
-            if (_what3Words.SearchWindow != null && _mapInfoApplication.DockingManager.ActiveWindow != _what3Words.SearchWindow)
+            if (_what3WordsAddin.SearchWindow != null && _mapInfoApplication.DockingManager.ActiveWindow != _what3WordsAddin.SearchWindow)
             {
-                _mapInfoApplication.DockingManager.ActiveWindow = _what3Words.SearchWindow;                         
+                _mapInfoApplication.DockingManager.ActiveWindow = _what3WordsAddin.SearchWindow;                         
             }                                     
         }
 
@@ -105,7 +105,7 @@ namespace MapInfo.MiPro.Samples
         void evt_KeyPressed(object sender, KeyBoardEventArgs e)
         {
             // Make sure this is the search window.
-            if (e.Window != null && !e.Window.Equals(_what3Words.SearchWindow))
+            if (e.Window != null && !e.Window.Equals(_what3WordsAddin.SearchWindow))
             {
                 return;
             }
@@ -261,7 +261,7 @@ namespace MapInfo.MiPro.Samples
                 else
                 {
                     // The words are always rejoined with '.', whatever separator was typed.
-                    if (_what3Words.MoveToWords(String.Join(".", address)))
+                    if (_what3WordsAddin.MoveToWords(String.Join(".", address)))
                     {
                         // Only addresses that found a location go into the recent list.
                         Add3Words(String.Join(".", address));

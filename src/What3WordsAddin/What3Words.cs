@@ -179,7 +179,7 @@ namespace What3WordsAddin
             try
             {
                 var req = WebRequest.Create(url) as HttpWebRequest;
-                req.Headers.Add("X-W3W-Plugin", "what3words-Mapinfo/1.3.0 (" + ")");
+                req.Headers.Add("X-W3W-Plugin", "what3words-Mapinfo/1.3.0 ()");
                 if (req != null)
                 {
                     Response result = null;

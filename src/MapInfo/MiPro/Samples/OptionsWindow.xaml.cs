@@ -28,7 +28,7 @@ namespace MapInfo.MiPro.Samples
             LanguageComboBox.Text = Properties.Settings.Default.language.ToLower();          
             if (_what3WordsAddin != null)
             {
-                if ((LanguageComboBox.SelectedItem as ComboBoxItem) != null)
+                if (LanguageComboBox.SelectedItem != null)
                 {
                     _what3WordsAddin.SetLanguage(LanguageComboBox.Text);
                 }

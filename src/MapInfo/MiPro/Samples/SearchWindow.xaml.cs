@@ -189,7 +189,7 @@ namespace MapInfo.MiPro.Samples
 
             // Handle navigation/selection events 
             if (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down ||
-                      e.Key == Key.Home || e.Key == Key.End || e.Key == Key.Home)
+                      e.Key == Key.Home || e.Key == Key.End)
             {
                 // raise the event on the focused element
                 focusedElement.RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual(focusedElement as System.Windows.Media.Visual), 0, e.Key) { RoutedEvent = Keyboard.KeyDownEvent });

@@ -463,7 +463,7 @@ namespace MapInfo.MiPro.Samples
                     {
                         MapInfoApplication.ShowNotification(new NotificationObject
                         {
-                            Message = string.Format($"Add API Key to Settings"),
+                            Message = "Add API Key to Settings",
                             Title = GetMbResString("W3WAddress"),
                             Type = NotificationType.Info,
                             TimeToShow = 10000
@@ -482,7 +482,7 @@ namespace MapInfo.MiPro.Samples
             // window is open.
             MapInfoApplication.ShowNotification(new NotificationObject
             {
-                Message = string.Format($"X: {clickX}\nY: {clickY}\n {words}"),
+                Message = $"X: {clickX}\nY: {clickY}\n {words}",
                 Title = GetMbResString("W3WAddress"),
                 Type = NotificationType.Info,
                 TimeToShow = 10000

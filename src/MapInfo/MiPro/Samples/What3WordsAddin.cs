@@ -89,9 +89,9 @@ namespace MapInfo.MiPro.Samples
                 infoToolButton.DrawMode = 34;
                 infoToolButton.BModifierKeys = false;
 
-                infoToolButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/GvzBRLd3_bigger.jpg",
+                infoToolButton.LargeIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/display-address.jpg",
                     new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
-                infoToolButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/GvzBRLd3_bigger.jpg",
+                infoToolButton.SmallIcon = PathToUri(string.Format("pack://addinorigin:,,,/file:///{0};component/Properties/display-address.jpg",
                       new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath));
             }
 

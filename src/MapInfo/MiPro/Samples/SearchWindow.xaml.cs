@@ -35,8 +35,6 @@ namespace MapInfo.MiPro.Samples
         {
             InitializeComponent();
 
-            var userprefrecentposition = GetMbResString("RecentAddress");
-
             _mapInfoApplication = mapInfoApplication;
             _what3WordsAddin = what3WordsAddin;
   
